@@ -65,12 +65,13 @@ namespace ServerActualizari
             // Calea fara query string (?t=...).
             string cale = c.Request.Url.AbsolutePath.TrimStart('/');
             string[] p = cale.Split('/');
+            string fisier;
             try
             {
                 if (cale == "manifest.txt") Trimite(c, Encoding.UTF8.GetBytes(Manifest()));
                 else if (cale == "stiri.txt" && stiri != null && File.Exists(stiri)) Trimite(c, File.ReadAllBytes(stiri));
-                else if (p.Length == 3 && p[0] == "o" && p[2].StartsWith(p[1]) && Fisier(p[2]) != null)
-                    using (var f = File.OpenRead(Fisier(p[2])))
+                else if (p.Length == 3 && p[0] == "o" && p[2].StartsWith(p[1]) && (fisier = Fisier(p[2])) != null)
+                    using (var f = File.OpenRead(fisier))
                     {
                         c.Response.ContentLength64 = f.Length;
                         f.CopyTo(c.Response.OutputStream);
