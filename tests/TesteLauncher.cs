@@ -36,6 +36,8 @@ namespace Tests
                 Assert.Equal("WIDTH\t\t\t1024", cfg[0]);
                 Assert.Equal("LANGUAGE\t\t\t\t" + Texte.Cod, cfg.Last());
                 Assert.Contains("Winter event", f.stiri.Text);
+                // Fara evvivan_patch.cfg, manifestul si fisierele vin doar prin HTTPS.
+                Assert.StartsWith("https://", new Patcher(m.Radacina).Adresa);
             }
         }
 

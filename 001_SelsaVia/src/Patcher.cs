@@ -24,7 +24,7 @@ namespace SelsaVia
     // ----------------------------------------------------------------- patcher
     sealed class Patcher
     {
-        public const string AdresaImplicita = "http://203.0.113.10:8095/";
+        public const string AdresaImplicita = "https://203.0.113.10:8095/";
         public const string ExeJoc = "Evvivan2.exe";
         public const string ArgJoc = "--selsavia";
 
