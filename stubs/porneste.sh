@@ -9,11 +9,11 @@ D=${EVVIVAN_DEMO:-/tmp/evvivan2-demo}
 PORT=${PORT:-8095}
 dotnet build -v q -nologo stubs/ServerActualizari/ServerActualizari.csproj >/dev/null
 dotnet build -v q -nologo stubs/Evvivan2/Evvivan2.csproj >/dev/null
-dotnet build -v q -nologo 001_SelsaVia/SelsaVia.csproj >/dev/null
+dotnet build -v q -nologo SelsaVia/SelsaVia.csproj >/dev/null
 rm -rf "$D"
 mkdir -p "$D/release/data" "$D/joc"
-cp stubs/Evvivan2/bin/Debug/net48/Evvivan2.exe 001_SelsaVia/bin/Debug/net48/SelsaVia.exe "$D/release/"
-cp 001_SelsaVia/bin/Debug/net48/SelsaVia.exe "$D/joc/"
+cp stubs/Evvivan2/bin/Debug/net48/Evvivan2.exe SelsaVia/bin/Debug/net48/SelsaVia.exe "$D/release/"
+cp SelsaVia/bin/Debug/net48/SelsaVia.exe "$D/joc/"
 printf 'WIDTH\t\t\t1024\nHEIGHT\t\t\t768\nWINDOWED\t\t\t1\nMUSIC_VOLUME\t\t\t0.8\n' > "$D/release/game1.cfg"
 head -c 3000000 /dev/urandom > "$D/release/data/lumea.dat"
 printf 'en\t2026-12-01\tThe winter event starts on Friday.\nro\t2026-12-01\tEvenimentul de iarnă începe vineri.\n' > "$D/stiri.txt"
