@@ -16,7 +16,7 @@ namespace SelsaVia
         [STAThread]
         static void Main(string[] args)
         {
-            // Modul de captura pentru site: --captura scham.png [setari] [eroare] [limba=cod]
+            // Modul de captura pentru site: --captura fisier.png [setari] [eroare] [limba=cod]
             // Nu porneste actualizarea reala, doar deseneaza fereastra intr-un PNG.
             int ci = Array.FindIndex(args, a => a.Equals("--captura", StringComparison.OrdinalIgnoreCase));
             if (ci >= 0 && ci + 1 < args.Length)
@@ -45,13 +45,13 @@ namespace SelsaVia
                         // Aducem in fata fereastra lansatorului care exista deja.
                         var altele = System.Diagnostics.Process.GetProcessesByName(
                             System.Diagnostics.Process.GetCurrentProcess().ProcessName);
-                        var noi = altele.FirstOrDefault(p => p.Id
+                        var cealalta = altele.FirstOrDefault(p => p.Id
                             != System.Diagnostics.Process.GetCurrentProcess().Id
                             && p.MainWindowHandle != IntPtr.Zero);
-                        if (noi != null)
+                        if (cealalta != null)
                         {
-                            ShowWindow(noi.MainWindowHandle, 9);
-                            SetForegroundWindow(noi.MainWindowHandle);
+                            ShowWindow(cealalta.MainWindowHandle, 9);
+                            SetForegroundWindow(cealalta.MainWindowHandle);
                         }
                         return;
                     }
