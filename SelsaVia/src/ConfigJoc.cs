@@ -14,7 +14,7 @@ internal class ConfigJoc {
             var p = l.Trim().Split(new[] { ' ', '\t' }, 2, StringSplitOptions.RemoveEmptyEntries);
             // A line that does not split into a key and a value (blank, or a lone word) is kept
             // whole under a null key, so Scrie writes it back unchanged.
-            linii.Add(p.Length == 2 ? new[] { p[0], p[1].Trim() } : new[] { (string)null, l });
+            linii.Add(p.Length == 2 ? new[] { p[0], p[1].Trim() } : new[] { null, l });
         }
     }
     /// <summary>
