@@ -56,7 +56,7 @@ namespace EvvivanSetup
         /// Until Alege runs, every property returns the English text, so a form built before the
         /// language is chosen shows English rather than failing.
         /// </summary>
-        static string[] A = T["en"];
+        static string[] Curente = T["en"];
 
         // Alege textele dupa limba Windows (codul ISO al cehei e "cs", in dictionar cheia e "cz").
         public static void Alege()
@@ -74,42 +74,42 @@ namespace EvvivanSetup
             // key, gets English. TryGetValue avoids the KeyNotFoundException the indexer would
             // throw. Each array must keep exactly 13 entries in the shared order, or a property
             // reading a missing index throws IndexOutOfRangeException.
-            A = T.TryGetValue(cod, out gasit) ? gasit : T["en"];
+            Curente = T.TryGetValue(cod, out gasit) ? gasit : T["en"];
         }
 
         /// <summary>
         /// Each property reads one fixed position of the chosen array. Adding a text means adding
         /// it at the same index in all ten languages and adding a property here.
         /// </summary>
-        public static string Folder { get { return A[0]; } }
-        public static string Schimba { get { return A[1]; } }
-        public static string Scurtatura { get { return A[2]; } }
-        public static string Instaleaza { get { return A[3]; } }
-        public static string SeInstaleaza { get { return A[4]; } }
+        public static string Folder { get { return Curente[0]; } }
+        public static string Schimba { get { return Curente[1]; } }
+        public static string Scurtatura { get { return Curente[2]; } }
+        public static string Instaleaza { get { return Curente[3]; } }
+        public static string SeInstaleaza { get { return Curente[4]; } }
         /// <summary>
         /// The size here (about 1 GB) is only text; it is not tied to any value the installer
         /// checks.
         /// </summary>
-        public static string Gata { get { return A[5]; } }
+        public static string Gata { get { return Curente[5]; } }
         /// <summary>
         /// The example path inside the string is written with an escaped backslash, so it displays
         /// as a single backslash.
         /// </summary>
-        public static string EroareFolder { get { return A[6]; } }
+        public static string EroareFolder { get { return Curente[6]; } }
         /// <summary>
         /// The 2 GB in this text is fixed wording in every language and has to be edited by hand in
         /// all ten arrays if the required space changes.
         /// </summary>
-        public static string Spatiu { get { return A[7]; } }
-        public static string InchideJocul { get { return A[8]; } }
+        public static string Spatiu { get { return Curente[7]; } }
+        public static string InchideJocul { get { return Curente[8]; } }
         /// <summary>
         /// The text holds a {0} placeholder for the game folder path and is meant to go through
         /// string.Format. Every translation must keep exactly one {0} and no other braces, or
         /// Format throws FormatException.
         /// </summary>
-        public static string IntrebareDezinstalare { get { return A[9]; } }
-        public static string Dezinstalat { get { return A[10]; } }
-        public static string AlegeFolder { get { return A[11]; } }
-        public static string Titlu { get { return A[12]; } }
+        public static string IntrebareDezinstalare { get { return Curente[9]; } }
+        public static string Dezinstalat { get { return Curente[10]; } }
+        public static string AlegeFolder { get { return Curente[11]; } }
+        public static string Titlu { get { return Curente[12]; } }
     }
 }
